@@ -1,0 +1,27 @@
+using EvriNor.Mobile.Core.Initializers.Interfaces;
+using EvriNor.Mobile.Core.Services.Exception.Interfaces;
+using EvriNor.Mobile.Core.Services.Interfaces;
+using EvriNor.Mobile.Core.ViewModels.Interfaces;
+using ReactiveUI;
+using Splat;
+
+namespace WebScan.ViewModels
+{
+    /// <summary>
+    /// Main page; its only logic is the shared page initializer.
+    /// </summary>
+    public class MainViewModel : BaseViewModel, IPageViewModel
+    {
+        public MainViewModel()
+        {
+            // The returned observable is not subscribed here, so any start-up work depends on the
+            // initializer itself.
+            Locator.Current
+                .GetService<IPageViewModelInitializer>()
+                .InitializeAsync(this, RxApp.TaskpoolScheduler);
+        }
+
+        public ILoggingService LoggingService { get; set; }
+        public IExceptionService ExceptionService { get; set; }
+    }
+}

@@ -1,0 +1,37 @@
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using AndroidX.AppCompat.App;
+using Splat;
+
+namespace WebScan.Android;
+
+public class MainActivity : AppCompatActivity
+{
+  protected override void OnCreate(global::Android.OS.Bundle? savedInstanceState)
+  {
+    base.OnCreate(savedInstanceState);
+    SetContentView(Resource.Layout.main);
+    
+    // Publishes this activity as the current context for services that need one; it fails if no
+    // accessor is registered.
+    var contextAccessor = (IContextAccessor) Locator.Current.GetService(typeof(IContextAccessor))!;
+    contextAccessor.CurrentContext = this;
+  }
+
+  public override void OnWindowFocusChanged(bool hasFocus)
+  {
+    base.OnWindowFocusChanged(hasFocus);
+
+    // Reapplied on every focus change because the system can leave immersive mode when focus
+    // moves, for example to a dialog.
+    this.SetImmersiveStickyMode();
+  }
+
+  public override void OnConfigurationChanged(Configuration newConfig)
+  {
+    base.OnConfigurationChanged(newConfig);
+    
+    this.SetImmersiveStickyMode();
+  }
+}
