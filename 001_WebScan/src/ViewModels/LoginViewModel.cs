@@ -3,10 +3,10 @@ using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
-using EvriNor.Mobile.Core.Services.Exception.Interfaces;
-using EvriNor.Mobile.Core.Services.Interfaces;
-using EvriNor.Mobile.Core.ViewModels.Interfaces;
+using ReactiveUI.SourceGenerators;
+using RoutiGo.Mobile.Core.Services.Exception.Interfaces;
+using RoutiGo.Mobile.Core.Services.Interfaces;
+using RoutiGo.Mobile.Core.ViewModels.Interfaces;
 using Splat;
 using WebScan.Factory.Interfaces;
 using WebScan.Models;
@@ -20,28 +20,28 @@ namespace WebScan.ViewModels
     /// Sign-in screen. Every command is built only after the initializer emits, so until then the
     /// placeholder commands are live and do nothing.
     /// </summary>
-    public class LoginViewModel : BaseViewModel, IPageViewModel
+    public partial class LoginViewModel : BaseViewModel, IPageViewModel
     {
-        [Reactive] public bool IsLoading { get; set; }
-        [Reactive] public string Username { get; set; }
-        [Reactive] public string Password { get; set; }
+        [Reactive] public partial bool IsLoading { get; set; }
+        [Reactive] public partial string Username { get; set; }
+        [Reactive] public partial string Password { get; set; }
 
         /// <summary>
         /// Placeholder so the IsExecuting and ThrownExceptions wiring below has a non-null command
         /// to bind to; it is replaced once initialization emits.
         /// </summary>
         [Reactive]
-        public ReactiveCommand<Unit, Unit> LoginCommand { get; private set; } = ReactiveCommand.Create(() => { });
+        public partial ReactiveCommand<Unit, Unit> LoginCommand { get; private set; } = ReactiveCommand.Create(() => { });
 
         [Reactive]
-        public ReactiveCommand<Unit, User> GoogleLoginCommand { get; private set; } =
+        public partial ReactiveCommand<Unit, User> GoogleLoginCommand { get; private set; } =
             ReactiveCommand.Create(() => new User());
 
         [Reactive]
-        public ReactiveCommand<Unit, Unit> ForgotPasswordCommand { get; private set; } = ReactiveCommand.Create(() => { });
+        public partial ReactiveCommand<Unit, Unit> ForgotPasswordCommand { get; private set; } = ReactiveCommand.Create(() => { });
 
-        [Reactive] public ILoggingService LoggingService { get; set; }
-        [Reactive] public IExceptionService ExceptionService { get; set; }
+        [Reactive] public partial ILoggingService LoggingService { get; set; }
+        [Reactive] public partial IExceptionService ExceptionService { get; set; }
 
         /// <summary>
         /// Services left null are resolved from the Splat locator only after the initializer emits,

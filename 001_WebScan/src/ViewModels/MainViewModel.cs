@@ -1,7 +1,7 @@
-using EvriNor.Mobile.Core.Initializers.Interfaces;
-using EvriNor.Mobile.Core.Services.Exception.Interfaces;
-using EvriNor.Mobile.Core.Services.Interfaces;
-using EvriNor.Mobile.Core.ViewModels.Interfaces;
+using RoutiGo.Mobile.Core.Initializers.Interfaces;
+using RoutiGo.Mobile.Core.Services.Exception.Interfaces;
+using RoutiGo.Mobile.Core.Services.Interfaces;
+using RoutiGo.Mobile.Core.ViewModels.Interfaces;
 using ReactiveUI;
 using Splat;
 

@@ -1,5 +1,5 @@
-using EvriNor.Mobile.Core.Initializers.Interfaces;
-using EvriNor.Mobile.Core.Platforms.Android.Views.Initializers;
+using RoutiGo.Mobile.Core.Initializers.Interfaces;
+using RoutiGo.Mobile.Core.Platforms.Android.Views.Initializers;
 using Splat;
 using WebScan.Android.Services;
 using WebScan.Android.Services.Interfaces;

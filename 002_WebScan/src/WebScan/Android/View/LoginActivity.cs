@@ -18,12 +18,12 @@ using WebScan.ViewModels.Initializers.Interfaces;
 using System.Reactive.Linq;
 using System.Reactive;
 using ReactiveUI.AndroidX;
-using EvriNor.Mobile.Core.Platforms.Android.Extensions;
-using EvriNor.Mobile.Core.Platforms.Android.Views;
-using EvriNor.Mobile.Core.Services.Interfaces;
-using EvriNor.Mobile.Core.Views.Interfaces;
-using EvriNor.Mobile.Core.ViewModels.Interfaces;
-using EvriNor.Mobile.Core.Initializers.Interfaces;
+using RoutiGo.Mobile.Core.Platforms.Android.Extensions;
+using RoutiGo.Mobile.Core.Platforms.Android.Views;
+using RoutiGo.Mobile.Core.Services.Interfaces;
+using RoutiGo.Mobile.Core.Views.Interfaces;
+using RoutiGo.Mobile.Core.ViewModels.Interfaces;
+using RoutiGo.Mobile.Core.Initializers.Interfaces;
 
 
 

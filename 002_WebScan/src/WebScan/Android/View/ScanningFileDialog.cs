@@ -12,13 +12,13 @@ using ReactiveUI;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;
 using Google.Android.Material.Button;
-using EvriNor.Mobile.Camera.Interfaces;
-using EvriNor.Mobile.Scan.Contracts.Events;
-using EvriNor.Mobile.Scan.Contracts.Requests;
-using EvriNor.Mobile.Scan.Domain.Interfaces;
-using EvriNor.Mobile.Scan.Interfaces;
+using RoutiGo.Mobile.Camera.Interfaces;
+using RoutiGo.Mobile.Scan.Contracts.Events;
+using RoutiGo.Mobile.Scan.Contracts.Requests;
+using RoutiGo.Mobile.Scan.Domain.Interfaces;
+using RoutiGo.Mobile.Scan.Interfaces;
 using Size = Android.Util.Size;
-using IWindowManagerService = EvriNor.Mobile.Camera.Interfaces.IWindowManagerService;
+using IWindowManagerService = RoutiGo.Mobile.Camera.Interfaces.IWindowManagerService;
 
 namespace WebScan.Android.View;
 

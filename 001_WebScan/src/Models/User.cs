@@ -1,0 +1,7 @@
+namespace WebScan.Models
+{
+    public class User
+    {
+        public string Name { get; set; }
+    }
+}
