@@ -12,7 +12,7 @@ namespace WebScan.Android
     {
         public static void Preserve()
         {
-            View viewForPreserveDependencies = null;
+            global::Android.Views.View viewForPreserveDependencies = null;
             viewForPreserveDependencies.Visibility = ViewStates.Visible;
         }
     }

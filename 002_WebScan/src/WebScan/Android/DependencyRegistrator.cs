@@ -1,5 +1,8 @@
 using RoutiGo.Mobile.Core.Initializers.Interfaces;
 using RoutiGo.Mobile.Core.Platforms.Android.Views.Initializers;
+using RoutiGo.Mobile.Camera.Interfaces;
+using RoutiGo.Mobile.Camera.Platforms.Android.Services;
+using RoutiGo.Mobile.Camera.Services.Interfaces;
 using Splat;
 using WebScan.Android.Services;
 using WebScan.Android.Services.Interfaces;
@@ -54,6 +57,12 @@ namespace WebScan.Android
             {
                 return new AlertService();
             });
+
+            Locator.CurrentMutable.RegisterConstant<IContextAccessor>(new ContextAccessor());
+
+            Locator.CurrentMutable.Register<IMediaService>(() => new MediaService());
+
+            Locator.CurrentMutable.RegisterLazySingleton<ICameraService>(() => new CameraService());
 
             // Unlike the factories above, this creates one App now and returns it on every
             // resolve.

@@ -3,10 +3,13 @@ using Android.Content.PM;
 using Android.Content.Res;
 using AndroidX.AppCompat.App;
 using Splat;
+using WebScan.Android.View;
+using WebScan.Services.Interfaces;
+using WebScan.ViewModels;
 
 namespace WebScan.Android;
 
-public class MainActivity : AppCompatActivity
+public partial class MainActivity : AppCompatActivity, INavigationService
 {
   protected override void OnCreate(global::Android.OS.Bundle? savedInstanceState)
   {
@@ -17,6 +20,10 @@ public class MainActivity : AppCompatActivity
     // accessor is registered.
     var contextAccessor = (IContextAccessor) Locator.Current.GetService(typeof(IContextAccessor))!;
     contextAccessor.CurrentContext = this;
+
+    ViewModel = new MainViewModel();
+    if (savedInstanceState == null)
+      ShowFragment(new ScanningFragment { ViewModel = new ScanningViewModel(this) }, false);
   }
 
   public override void OnWindowFocusChanged(bool hasFocus)

@@ -15,6 +15,7 @@ namespace WebScan.Android
         public override void OnCreate()
         {
             base.OnCreate();
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Init(this);
 
             // Runs before any activity is created, so screens find services registered.
             DependencyRegistrator.EnsureDependenciesRegistration();

@@ -74,7 +74,7 @@ namespace WebScan.Android.Services
             });
         }
 
-        private static void SetOutput(InteractionContext<IAlert, bool> context, bool output)
+        private static void SetOutput(IInteractionContext<IAlert, bool> context, bool output)
         {
             // SetOutput throws InvalidOperationException if output was already set or the context
             // is gone; such cases are ignored.

@@ -97,6 +97,8 @@ namespace WebScan.Android.Services
                .SelectMany(CreateUser);
         }
 
+        public IObservable<Unit> Logout() => Observable.Start(() => FirebaseAuth.Instance.SignOut());
+
         /// <summary>
         /// Emits once when the reset email has been sent; errors are mapped the same way as in
         /// Login.

@@ -33,7 +33,7 @@ namespace WebScan.Android.View
     /// <summary>
     /// Login page view
     /// </summary>
-    [Activity(WindowSoftInputMode = SoftInput.AdjustResize, ScreenOrientation = ScreenOrientation.Portrait,
+    [Activity(MainLauncher = true, WindowSoftInputMode = SoftInput.AdjustResize, ScreenOrientation = ScreenOrientation.Portrait,
         Theme = "@style/TransparentStatusBarTheme")]
     public class LoginActivity : BaseActivity<LoginViewModel>, IPageView<LoginViewModel>, INavigationService
     {
