@@ -23,6 +23,14 @@ namespace WebScan.Tests
     /// </summary>
     public static class TestDevice
     {
+        /// <summary>
+        /// On the device the app runs as on a phone, not as in a unit test runner.
+        /// </summary>
+        private class PhoneMode : Splat.IModeDetector
+        {
+            public bool? InUnitTestRunner() => false;
+        }
+
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "webscan-tests-" + Guid.NewGuid().ToString("N"));
         public static readonly string Accounts = Path.Combine(Folder, "accounts.txt");
         public static readonly string Uploads = Path.Combine(Folder, "uploads");
@@ -31,6 +39,7 @@ namespace WebScan.Tests
 
         static TestDevice()
         {
+            Splat.ModeDetector.OverrideModeDetector(new PhoneMode());
             Directory.CreateDirectory(Folder);
             WriteAccounts();
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -56,6 +65,9 @@ namespace WebScan.Tests
         public static void Start()
         {
             Device.Online = true;
+            Firebase.Auth.FirebaseAuth.Instance.SignOut();
+            if (Directory.Exists(Path.Combine(Folder, "cache")))
+                Directory.Delete(Path.Combine(Folder, "cache"), true);
             Environment.SetEnvironmentVariable("WEBSCAN_GOOGLE_ACCOUNT", null);
             Device.Start(typeof(WebScan.Android.WebScanApplication).Assembly);
         }
@@ -63,7 +75,13 @@ namespace WebScan.Tests
         /// <summary>
         /// Gives the device the input lines and returns what the last one printed.
         /// </summary>
-        public static string Run(params string[] lines) => lines.Select(Program.Run).Last();
+        public static string Run(params string[] lines)
+        {
+            var printed = "";
+            foreach (var line in lines)
+                printed = Program.Run(line);
+            return printed;
+        }
 
         public static void LogIn(string email = "ann@example.com", string password = "secret1")
         {
