@@ -46,6 +46,7 @@ namespace WebScan.Tests
             Assert.IsType<LoginActivity>(Device.Current);
 
             TestDevice.Run("ime Password");
+            TestDevice.Await<MainActivity>();
             Assert.Contains("fragment ScanningFragment", TestDevice.Run("screen"));
             Assert.Equal("ann@example.com", AppCenter.UserId);
             Assert.Equal("Ann Lee", Saved());
@@ -63,7 +64,7 @@ namespace WebScan.Tests
 
             Environment.SetEnvironmentVariable("WEBSCAN_GOOGLE_ACCOUNT", "bob@example.com");
             Assert.Equal("Bob Stone", (await login.ViewModel.GoogleLoginCommand.Execute()).Name);
-            Device.Quiet();
+            TestDevice.Await<MainActivity>();
             Assert.IsType<MainActivity>(Device.Current);
             Assert.Equal("Bob Stone", Saved());
         }
@@ -106,6 +107,7 @@ namespace WebScan.Tests
             Assert.Equal("Ann Lee", Saved());
 
             TestDevice.Run("tap LogoutButton", "answer yes");
+            TestDevice.Await<LoginActivity>();
             Assert.IsType<LoginActivity>(Assert.Single(Device.Activities));
             Assert.Null(Saved());
         }

@@ -65,6 +65,7 @@ namespace WebScan.Tests
         public static void Start()
         {
             Device.Online = true;
+            DeviceCamera.Torch = false;
             Firebase.Auth.FirebaseAuth.Instance.SignOut();
             if (Directory.Exists(Path.Combine(Folder, "cache")))
                 Directory.Delete(Path.Combine(Folder, "cache"), true);
@@ -87,6 +88,19 @@ namespace WebScan.Tests
         {
             Start();
             Run($"type Username {email}", $"type Password {password}", "tap LoginButton");
+            Await<WebScan.Android.MainActivity>();
+        }
+
+        /// <summary>
+        /// Work that the app starts on the thread pool is not the device's, so this waits for its screen.
+        /// </summary>
+        public static void Await<TActivity>() => Until(() => Device.Current is TActivity && Device.Activities.Count == 1);
+
+        public static void Until(Func<bool> condition)
+        {
+            for (var tries = 0; tries < 200 && !condition(); tries++)
+                System.Threading.Thread.Sleep(50);
+            Device.Quiet();
         }
 
         /// <summary>
