@@ -46,7 +46,8 @@ namespace RoutiGo.Mobile.Camera.Platforms.Android.Services
 
         public void Start(AutoFitTextureView view, Views.SmartSize previewSize) => _running = view != null;
 
-        public void Stop() => _running = false;
+        // A closed camera lets its torch go out.
+        public void Stop() => _running = DeviceCamera.Torch = false;
     }
 
     public class MediaService : IMediaService
