@@ -18,7 +18,7 @@ namespace AndroidX.AppCompat.App
         {
             var (text, handler) = positive ? _positive : _negative;
             if (text == null) throw new InvalidOperationException("The dialog has no such button");
-            handler?.Invoke(this, new(positive ? -1 : -2));
+            handler?.Invoke(this, new());
             Dismiss();
         }
 

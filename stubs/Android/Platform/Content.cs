@@ -38,10 +38,7 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
     }
 
-    public class DialogClickEventArgs(int which) : EventArgs
-    {
-        public int Which => which;
-    }
+    public class DialogClickEventArgs : EventArgs { }
 
     public class ClipData(string text) : Java.Lang.Object
     {
