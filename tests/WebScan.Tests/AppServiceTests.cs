@@ -133,6 +133,20 @@ namespace WebScan.Tests
             var refused = await Assert.ThrowsAsync<ApiException>(async () =>
                 await Get<IPhotoService>().Send(new MediaFile { Bytes = bytes }, "PKG-1"));
             Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
+
+            var server = Environment.GetEnvironmentVariable("WEBSCAN_SERVER");
+            Environment.SetEnvironmentVariable("WEBSCAN_SERVER", "127.0.0.1:5080");
+            IPhotoService misconfigured;
+            try
+            {
+                misconfigured = Get<IPhotoService>();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WEBSCAN_SERVER", server);
+            }
+            await Assert.ThrowsAsync<UriFormatException>(async () =>
+                await misconfigured.Send(new MediaFile { Bytes = bytes }, "PKG-1"));
         }
 
         [Fact]

@@ -14,17 +14,18 @@ namespace WebScan.Services
     public class PhotoService : IPhotoService
     {
         private readonly IRoutigoApi _routigoApi;
+        private readonly System.Exception _routigoApiError;
 
         public PhotoService(IRoutigoApi routigoApi = null)
         {
-            // Resolution failures are swallowed, so _routigoApi can stay null, and Send would then
-            // throw NullReferenceException.
+            // A resolution failure is kept, and every Send fails with it as its cause.
             try
             {
             _routigoApi = routigoApi ?? Locator.Current.GetService<IRoutigoApi>();
              }
-            catch (System.Exception)
+            catch (System.Exception exception)
             {
+                _routigoApiError = exception;
             }
         }
 
@@ -32,6 +33,7 @@ namespace WebScan.Services
         /// The server's string reply is discarded; only completion or an error matters.
         /// </summary>
         public IObservable<Unit> Send(MediaFile photo, string barcode) =>
+            _routigoApiError != null ? Observable.Throw<Unit>(_routigoApiError) :
             _routigoApi.SendPhoto(barcode, new ByteArrayPart(photo.Bytes,"photo.jpeg"))
                        .Select(_ => Unit.Default);
     }

@@ -124,10 +124,10 @@ namespace WebScan.ViewModels
                         .Do(e => ExceptionService.Handle(e))
                         .Subscribe(e => LoggingService.Error(e, "Failed login with Google"));
 
-                    // This also tags the user with Username, not with the returned User, so it can
-                    // be empty for a Google sign-in.
+                    // A Google sign-in has no typed username, so the user is tagged with the
+                    // returned User.
                     GoogleLoginCommand
-                        .Do(e => appCenterService.SetUserId(Username))
+                        .Do(user => appCenterService.SetUserId(user.Name))
                         .ObserveOn(RxApp.TaskpoolScheduler)
                         .SelectMany(e => navigationService.Navigate<MainViewModel>())
                         .Subscribe(e => LoggingService.Information("Logged in with Google"));
