@@ -49,6 +49,19 @@ namespace WebScan.Tests
             Assert.Contains("Barcode PKG-2<", screen);
 
             Assert.Contains("fragment ScanningFragment", TestDevice.Run("tap BackButton", "screen"));
+
+            TestDevice.StopServer();
+            try
+            {
+                TestDevice.Show(TestDevice.Frame("PKG-5"));
+                screen = TestDevice.Run("screen");
+                Assert.Contains("ConfirmationPage WebView page=\"Webpage not available", screen);
+                Assert.Contains("ConfirmationProgressBar ProgressBar gone", screen);
+            }
+            finally
+            {
+                TestDevice.StartServer();
+            }
         }
 
         [Fact]

@@ -84,9 +84,12 @@ namespace WebScan.Tests
             Assert.Contains("Username EditText text=\"nobody@example.com\"", screen);
             Assert.Contains($"toast {AppResources.InvalidUsernameErrorMessage}", screen);
 
+            Device.Home();
             screen = TestDevice.Run("type Username ann@example.com", "tap PasswordResetButton", "screen");
             Assert.Contains($"dialog \"{AppResources.PasswordResetConfirmationTitle}\"", screen);
-            TestDevice.Run("answer yes", "back");
+            TestDevice.Run("answer yes");
+            Assert.Null(Device.Dialog);
+            TestDevice.Run("back");
             Assert.IsType<LoginActivity>(Device.Current);
         }
 

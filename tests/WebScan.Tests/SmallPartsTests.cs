@@ -40,11 +40,14 @@ namespace WebScan.Tests
             TestDevice.Show(TestDevice.Frame("DOC-1"));
             Assert.Equal(new[] { "DOC-1" }, loader.Outcomes);
             Assert.Null(Device.Dialog);
+            Assert.Equal(ScreenOrientation.Unspecified, Device.Current.RequestedOrientation);
 
+            var closed = loader;
             loader = OpenScanningFileDialog();
             TestDevice.Show(new CameraFrame(new byte[640 * 480], 640, 480));
             Assert.Contains("error", loader.Outcomes);
             Assert.Null(Device.Dialog);
+            Assert.Equal(new[] { "DOC-1" }, closed.Outcomes);
 
             OpenScanningFileDialog();
             TestDevice.Run("back");

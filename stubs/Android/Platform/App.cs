@@ -75,12 +75,13 @@ public class Dialog(Context context) : Java.Lang.Object
     public event EventHandler CancelEvent;
 
     protected virtual void OnCreate(Bundle savedInstanceState) { }
+    protected virtual void OnStop() { }
     public virtual void OnBackPressed() { if (_cancelable) Cancel(); }
     public void SetContentView(View view) => Content = view;
     public void SetCancelable(bool flag) => _cancelable = flag;
     public void SetCanceledOnTouchOutside(bool cancel) { }
     public void Show() { if (!_created) { _created = true; OnCreate(null); } Device.Dialogs.Remove(this); Device.Dialogs.Add(this); }
-    public void Dismiss() => Device.Dialogs.Remove(this);
+    public void Dismiss() { if (Device.Dialogs.Remove(this)) OnStop(); }
     public void Cancel() { CancelEvent?.Invoke(this, EventArgs.Empty); Dismiss(); }
     internal virtual string Describe() => GetType().Name;
 }

@@ -123,6 +123,9 @@ public static class Device
         fresh.Resume();
     });
 
+    // The user leaves the app with the Home key and comes back: the shown activity pauses, then resumes.
+    public static void Home() => Run(() => { Current?.Pause(); Current?.Resume(); });
+
     public static void Back() => Run(() => { if (Dialog != null) Dialog.OnBackPressed(); else Current?.OnBackPressed(); });
 
     // A tap passes the touch interceptors of the view's parents, then clicks the view when it is enabled.

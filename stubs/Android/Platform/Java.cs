@@ -158,7 +158,7 @@ namespace Android.Webkit
         public virtual void OnPageFinished(WebView view, string url) { }
     }
 
-    // Loads off the main thread through its client (plainly when the client gives nothing), keeps the page text, then reports the page finished.
+    // Loads off the main thread through its client (plainly when the client gives nothing, with an error page when that fails), keeps the page text, then reports the page finished.
     public class WebView(Content.Context context = null) : Widget.FrameLayout(context)
     {
         WebViewClient _client = new();
@@ -168,8 +168,17 @@ namespace Android.Webkit
 
         public void LoadUrl(string url) => Device.Background(() =>
         {
-            using var stream = _client.ShouldInterceptRequest(this, new WebResourceRequest(url))?.Data ?? new HttpClient().GetStreamAsync(url).Result;
-            var text = new StreamReader(stream).ReadToEnd();
+            var stream = _client.ShouldInterceptRequest(this, new WebResourceRequest(url))?.Data;
+            string text;
+            try
+            {
+                using var data = stream ?? new HttpClient().GetAsync(url).Result.Content.ReadAsStream();
+                text = new StreamReader(data).ReadToEnd();
+            }
+            catch (AggregateException e) when (stream == null)
+            {
+                text = "Webpage not available: " + e.InnerException?.Message;
+            }
             Device.Post(() => { Page = text; _client.OnPageFinished(this, url); });
         });
     }

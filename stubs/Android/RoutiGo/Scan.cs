@@ -105,7 +105,7 @@ namespace RoutiGo.Mobile.Scan.Interfaces
             return (IScanningResult)new Result(barcode != null, barcode == null
                 ? null
                 : new Dictionary<string, string> { ["barcode"] = barcode, ["file"] = request.FilePath });
-        });
+        }, Device.Pool);
 
         /// <summary>Reads a binary grayscale PGM file (P5, 8 bits).</summary>
         public static CameraFrame ReadPgm(byte[] bytes)
@@ -181,7 +181,7 @@ namespace RoutiGo.Mobile.Camera.Interfaces
         {
             _lens = lens;
             imageAnalysis.Bind(new CameraControl(new CameraInfo(lens)));
-        });
+        }, Device.Pool);
 
         public int? ChangeLens(Dialog dialog, IPreview preview, int width, int height, ImageAnalysis imageAnalysis)
         {

@@ -32,6 +32,8 @@ namespace WebScan.Android.View
         Button PhotoButton { get; set; }
         public ILoggingService LoggingService { get; set; }
 
+        private CompositeDisposable _creationDisposables;
+
         public override global::Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             return inflater.Inflate(Resource.Layout.ConfirmationPage, container, false);
@@ -43,9 +45,13 @@ namespace WebScan.Android.View
 
             this.WireUpControls(view);
 
+            // Released in OnDestroyView, so a recreated view starts with its own subscriptions only.
+            _creationDisposables = new CompositeDisposable();
+
             Splat.Locator.Current.GetService<IPageViewInitializer>()
                 .InitAsync(this, RxApp.TaskpoolScheduler)
-                .Subscribe();
+                .Subscribe()
+                .DisposeWith(_creationDisposables);
 
             // On a restore with no saved barcode there is nothing to show, so the fragment backs
             // out. Restoring assumes the host is MainActivity; the cast fails for any other
@@ -73,7 +79,8 @@ namespace WebScan.Android.View
                 {
                     ConfirmationPage.LoadUrl(viewModel.Url);
                 })
-                .Subscribe();
+                .Subscribe()
+                .DisposeWith(_creationDisposables);
 
             this.WhenActivated((disposables) =>
             {
@@ -82,7 +89,14 @@ namespace WebScan.Android.View
                     .DisposeWith(disposables);
                 this.BindCommand(ViewModel, x => x.PhotoCommand, x => x.PhotoButton)
                     .DisposeWith(disposables);
-            });
+            })
+                .DisposeWith(_creationDisposables);
+        }
+
+        public override void OnDestroyView()
+        {
+            base.OnDestroyView();
+            _creationDisposables?.Dispose();
         }
 
         public override void OnSaveInstanceState (Bundle outState)

@@ -113,7 +113,7 @@ namespace WebScan.Android.View
 
             // Each activation waits for initialization and registers the confirmation alert
             // against the current view model; registration is repeated whenever the view model
-            // changes.
+            // changes, and each registration is removed on deactivation.
             this.WhenActivated((disposables) =>
             {
 
@@ -124,11 +124,14 @@ namespace WebScan.Android.View
                             .Where(viewModel => viewModel != null)
                             .Do((viewModel) =>
                             {
-                                _alertService.RegisterAlert(viewModel.ResetPasswordConfirmation, this);
+                                _alertService.RegisterAlert(viewModel.ResetPasswordConfirmation, this)
+                                    .DisposeWith(disposables);
                             })
-                            .Subscribe();
+                            .Subscribe()
+                            .DisposeWith(disposables);
                     })
-                    .Subscribe();
+                    .Subscribe()
+                    .DisposeWith(disposables);
             });
         }
 

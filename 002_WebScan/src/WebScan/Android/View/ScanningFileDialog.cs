@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using Android.Content;
 using Android.OS;
@@ -24,7 +25,8 @@ namespace WebScan.Android.View;
 
 /// <summary>
 /// Camera dialog that feeds stabilized frames to the scanning service, reports the outcome through
-/// the loader and locks screen orientation while open.
+/// the loader and locks screen orientation while open; closing it, whichever way, unlocks the
+/// orientation and ends its subscriptions.
 /// </summary>
 public class ScanningFileDialog(
     Context? context, 
@@ -43,6 +45,7 @@ public class ScanningFileDialog(
     private PreviewView? _previewView;
     private RelativeLayout? _rotationAnimationLocker;
     private const int MinRotationAnimationViewSize = 100;
+    private readonly CompositeDisposable _subscriptions = new();
 
     protected override void OnCreate(Bundle? savedInstanceState)
     {
@@ -83,6 +86,22 @@ public class ScanningFileDialog(
         }
 
         base.OnBackPressed();
+    }
+
+    protected override void OnStop()
+    {
+        windowManagerService.OrientationChanged -= WindowManagerOnOrientationChanged;
+        _subscriptions.Dispose();
+        try
+        {
+            windowManagerService.UnLockOrientation();
+        }
+        catch (Exception)
+        {
+            // ignore
+        }
+
+        base.OnStop();
     }
 
     private void InitViews()
@@ -132,7 +151,6 @@ public class ScanningFileDialog(
             {
                 if (result.IsValid)
                     return fileProcessingService.SelectFile(result.Mappings!);
-                webScanLoader.ShowError();
                 // A failed result is turned into an error so the subscriber's error branch shows
                 // the failure and dismisses.
                 return Observable.Throw<ScanningFileResult?>(null!);
@@ -146,7 +164,7 @@ public class ScanningFileDialog(
                 {
                     webScanLoader.ShowError();
                     Dismiss();
-                });
+                }).DisposeWith(_subscriptions);
 
         // The surface provider is attached only once camera control exists; without it the preview
         // stays blank.
@@ -159,11 +177,12 @@ public class ScanningFileDialog(
                     return;
                 }
                 _preview?.SetSurfaceProvider(_previewView.CreateSurfaceProvider(_mlWrapper.CameraControl?.CameraInfo));
-            });
+            }).DisposeWith(_subscriptions);
         
         // Picked files also report success, separately from the camera pipeline, and do not
         // dismiss the dialog.
-        fileProcessingService.PickedFile.Subscribe(scanningFileResult => webScanLoader.ShowSuccess(scanningFileResult));
+        fileProcessingService.PickedFile.Subscribe(scanningFileResult => webScanLoader.ShowSuccess(scanningFileResult))
+            .DisposeWith(_subscriptions);
     }
 
     private void SwitchAreaOnClick(object? sender, EventArgs e)
