@@ -3,14 +3,11 @@ using System.Reactive.Linq;
 
 namespace Android.App
 {
-    #region T0
     public static class EventExtensions
     {
         public static RxDialogEvents Events (this Dialog item) { return new RxDialogEvents (item); }
     }
-    #endregion
 
-    #region T1
     public class RxDialogEvents
     {
         private readonly Dialog _data;
@@ -22,5 +19,4 @@ namespace Android.App
             handler => _data.CancelEvent -= handler
         );
     }
-    #endregion
 }

@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 
 namespace Android.Runtime
 {
-    #region T1
     /// <summary>
     /// Static observable over the process-wide AndroidEnvironment unhandled-exception event.
     /// </summary>
@@ -20,5 +19,4 @@ namespace Android.Runtime
                 handler => AndroidEnvironment.UnhandledExceptionRaiser -= handler
             );
     }
-    #endregion
 }

@@ -3,15 +3,12 @@ using System.Reactive.Linq;
 
 namespace Android.Views
 {
-    #region T0
     public static class EventExtensions
     {
         public static RxViewEvents Events (this View item) { return new RxViewEvents (item); }
         public static RxViewGroupEvents Events (this ViewGroup item) { return new RxViewGroupEvents (item); }
     }
-    #endregion
 
-    #region T1
     public class RxViewEvents
     {
         private readonly View _data;
@@ -35,12 +32,9 @@ namespace Android.Views
             handler => _data.LayoutChange -= handler
         );
     }
-    #endregion
 
-    #region T1
     public class RxViewGroupEvents : RxViewEvents
     {
         public RxViewGroupEvents (ViewGroup data) : base (data) { }
     }
-    #endregion
 }

@@ -5,7 +5,6 @@ using Android.Runtime;
 
 namespace Android.Widget
 {
-    #region T0
     /// <summary>
     /// Events() extensions for Android widgets; the wrapper is chosen by the static type of the
     /// receiver, so a variable typed as a base class gets that base class's wrapper.
@@ -46,9 +45,7 @@ namespace Android.Widget
         public static RxZoomButtonsControllerEvents Events (this ZoomButtonsController item) { return new RxZoomButtonsControllerEvents (item); }
         public static RxZoomControlsEvents Events (this ZoomControls item) { return new RxZoomControlsEvents (item); }
     }
-    #endregion
 
-    #region T1
     /// <summary>
     /// Derives from the AdapterView wrapper so list views expose both the inherited adapter events
     /// and their own scroll and recycler events.
@@ -80,9 +77,7 @@ namespace Android.Widget
             handler => _data.ScrollStateChanged -= handler
         );
     }
-    #endregion
 
-    #region T1
     /// <summary>
     /// Builds on the view-group wrapper so menu views also get the inherited view events.
     /// </summary>
@@ -97,5 +92,4 @@ namespace Android.Widget
             handler => _data.MenuItemClick -= handler
         );
     }
-    #endregion
 }

@@ -3,140 +3,101 @@ using System.Reactive.Linq;
 
 namespace Android.Widget
 {
-    #region T1
     public class RxAdapterViewEvents : Views.RxViewGroupEvents
     {
         public RxAdapterViewEvents (AdapterView data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxAutoCompleteTextViewEvents : RxTextViewEvents
     {
         public RxAutoCompleteTextViewEvents (AutoCompleteTextView data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxCalendarViewEvents : Views.RxViewGroupEvents
     {
         public RxCalendarViewEvents (CalendarView data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxChronometerEvents : RxTextViewEvents
     {
         public RxChronometerEvents (Chronometer data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxCompoundButtonEvents : RxTextViewEvents
     {
         public RxCompoundButtonEvents (CompoundButton data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxDatePickerEvents : Views.RxViewGroupEvents
     {
         public RxDatePickerEvents (DatePicker data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxExpandableListViewEvents : RxAbsListViewEvents
     {
         public RxExpandableListViewEvents (ExpandableListView data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxListPopupWindowEvents
     {
         public RxListPopupWindowEvents (ListPopupWindow data) { }
     }
-    #endregion
 
-    #region T1
     public class RxMediaControllerEvents : Views.RxViewGroupEvents
     {
         public RxMediaControllerEvents (MediaController data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxNumberPickerEvents : Views.RxViewGroupEvents
     {
         public RxNumberPickerEvents (NumberPicker data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxPopupMenuEvents
     {
         public RxPopupMenuEvents (PopupMenu data) { }
     }
-    #endregion
 
-    #region T1
     public class RxPopupWindowEvents
     {
         public RxPopupWindowEvents (PopupWindow data) { }
     }
-    #endregion
 
-    #region T1
     public class RxRadioGroupEvents : Views.RxViewGroupEvents
     {
         public RxRadioGroupEvents (RadioGroup data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxRatingBarEvents : Views.RxViewEvents
     {
         public RxRatingBarEvents (RatingBar data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxSearchViewEvents : Views.RxViewGroupEvents
     {
         public RxSearchViewEvents (SearchView data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxSeekBarEvents : Views.RxViewEvents
     {
         public RxSeekBarEvents (SeekBar data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxShareActionProviderEvents
     {
         public RxShareActionProviderEvents (ShareActionProvider data) { }
     }
-    #endregion
 
-    #region T1
     public class RxSlidingDrawerEvents : Views.RxViewGroupEvents
     {
         public RxSlidingDrawerEvents (SlidingDrawer data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxTabHostEvents : Views.RxViewGroupEvents
     {
         public RxTabHostEvents (TabHost data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     /// <summary>
     /// Adds the editor action (the keyboard's action key) to the view events.
     /// </summary>
@@ -151,40 +112,29 @@ namespace Android.Widget
             handler => _data.EditorAction -= handler
         );
     }
-    #endregion
 
-    #region T1
     public class RxTimePickerEvents : Views.RxViewGroupEvents
     {
         public RxTimePickerEvents (TimePicker data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxToolbarEvents : Views.RxViewGroupEvents
     {
         public RxToolbarEvents (Toolbar data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxVideoViewEvents : Views.RxViewEvents
     {
         public RxVideoViewEvents (VideoView data) : base (data) { }
     }
-    #endregion
 
-    #region T1
     public class RxZoomButtonsControllerEvents
     {
         public RxZoomButtonsControllerEvents (ZoomButtonsController data) { }
     }
-    #endregion
 
-    #region T1
     public class RxZoomControlsEvents : Views.RxViewGroupEvents
     {
         public RxZoomControlsEvents (ZoomControls data) : base (data) { }
     }
-    #endregion
 }

@@ -4,7 +4,6 @@ using Android.Runtime;
 
 namespace Javax.Xml.Transform
 {
-    #region T0
     /// <summary>
     /// Adds Events() to XML transform types so their events can be consumed as observables.
     /// </summary>
@@ -13,9 +12,7 @@ namespace Javax.Xml.Transform
         public static RxTransformerEvents Events (this Transformer item) { return new RxTransformerEvents (item); }
         public static RxTransformerFactoryEvents Events (this TransformerFactory item) { return new RxTransformerFactoryEvents (item); }
     }
-    #endregion
 
-    #region T1
     /// <summary>
     /// Exposes Transformer error, fatal error and warning events as observables.
     /// </summary>
@@ -46,9 +43,7 @@ namespace Javax.Xml.Transform
             handler => _data.Warning -= handler
         );
     }
-    #endregion
 
-    #region T1
     /// <summary>
     /// Same wrapping as RxTransformerEvents, applied to TransformerFactory events.
     /// </summary>
@@ -79,5 +74,4 @@ namespace Javax.Xml.Transform
             handler => _data.Warning -= handler
         );
     }
-    #endregion
 }
