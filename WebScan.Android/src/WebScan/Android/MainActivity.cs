@@ -18,7 +18,7 @@ public partial class MainActivity : AppCompatActivity, INavigationService
     
     // Publishes this activity as the current context for services that need one; it fails if no
     // accessor is registered.
-    var contextAccessor = (IContextAccessor) Locator.Current.GetService(typeof(IContextAccessor))!;
+    var contextAccessor = Locator.Current.GetService<IContextAccessor>()!;
     contextAccessor.CurrentContext = this;
 
     ViewModel = new MainViewModel();

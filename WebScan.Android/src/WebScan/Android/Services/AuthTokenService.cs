@@ -15,7 +15,6 @@ namespace WebScan.Android.Services
         public System.IObservable<string> Token => FirebaseAuth.Instance.CurrentUser
             ?.GetIdToken(false).AsAsync<GetTokenResult>().ToObservable()
             .Select(tokenResult => tokenResult.Token)
-            .Cast<string>()
             .Catch((System.Exception _) => Observable.Return<string>(null))
             ?? Observable.Return<string>(null);
     }

@@ -12,11 +12,10 @@ public class ClipboardService : AbstractClipboardService
 {
     public override async Task SetText(string text)
     {
-        var outputDataText = text;
         var context = global::Android.App.Application.Context;
         var clipboardManager = (ClipboardManager)context.GetSystemService(Context.ClipboardService)!;
         // The label only describes the clip; readers get the text itself.
-        var clipData = ClipData.NewPlainText("OUTPUT_DATA", new Java.Lang.String(outputDataText));
+        var clipData = ClipData.NewPlainText("OUTPUT_DATA", new Java.Lang.String(text));
         clipboardManager.PrimaryClip = clipData!;
         await Task.CompletedTask;
     }

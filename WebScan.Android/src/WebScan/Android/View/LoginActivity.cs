@@ -209,13 +209,8 @@ namespace WebScan.Android.View
 
         private LoginViewModel CreateViewModel(Bundle bundle)
         {
-            // Only the navigation service is passed in; the other dependencies are given as null.
-            var viewModel = new LoginViewModel(
-                this,
-                (IAuthService)null,
-                (ILoginViewModelInitializer)null,
-                (IAppCenterService)null,
-                (IViewModelsFactory)null);
+            // Only the navigation service is passed in; the other dependencies keep their null defaults.
+            var viewModel = new LoginViewModel(this);
 
             // The username is restored only when the saved state holds the key; a new launch with
             // no saved state starts with a null username.

@@ -219,13 +219,12 @@ public class ScanningFileDialog(
 
             var surfaceHeight = _previewView!.Height;
             var surfaceWidth = _previewView.Width;
-            var surfaceRotation = rotation;
 
             // The overlay is shown when the preview is less than 100 px longer along the axis this
             // rotation expects, e.g. 0° with 1000 height and 950 width, masking the rotation
             // animation.
-            if ((surfaceRotation == 0 || surfaceRotation == 180) && surfaceHeight - surfaceWidth < 100 ||
-                (surfaceRotation == 90 || surfaceRotation == 270) && surfaceWidth - surfaceHeight < 100)
+            if ((rotation == 0 || rotation == 180) && surfaceHeight - surfaceWidth < MinRotationAnimationViewSize ||
+                (rotation == 90 || rotation == 270) && surfaceWidth - surfaceHeight < MinRotationAnimationViewSize)
             {
                 _rotationAnimationLocker.Visibility = ViewStates.Visible;
             }
@@ -262,9 +261,7 @@ public class ScanningFileDialog(
     /// </summary>
     private void LockOrientation()
     {
-        var mRotation = Context.Display!.Rotation;
-
-        switch (mRotation)
+        switch (Context.Display!.Rotation)
         {
             case SurfaceOrientation.Rotation0:
                 windowManagerService.LockOrientation(SurfaceOrientation.Rotation0);
