@@ -48,6 +48,11 @@ namespace Android.Gms.Auth.Api.SignIn
         }
     }
 
+    public static class GoogleSignInStatusCodes
+    {
+        public const int SignInCancelled = 12501;
+    }
+
     public class GoogleSignInAccount(Account account) : Java.Lang.Object
     {
         public string IdToken => account.Token;
@@ -63,8 +68,8 @@ namespace Android.Gms.Auth.Api.SignIn
         internal const string AccountKey = "account";
         public static GoogleSignInClient GetClient(Activity activity, GoogleSignInOptions options) => new();
 
-        // No account picked is a cancel (12501), offline a network error (7), an account missing from the accounts file a failure (12500).
-        public static Tasks.Task GetSignedInAccountFromIntent(Intent data) => data?.Extras?.GetString(AccountKey) is not { } email ? new(null, new ApiException(12501))
+        // No account picked is a cancel, offline a network error (7), an account missing from the accounts file a failure (12500).
+        public static Tasks.Task GetSignedInAccountFromIntent(Intent data) => data?.Extras?.GetString(AccountKey) is not { } email ? new(null, new ApiException(GoogleSignInStatusCodes.SignInCancelled))
             : !Device.Online ? new(null, new ApiException(7))
             : Account.Find(email) is { } account ? new(new GoogleSignInAccount(account)) : new(null, new ApiException(12500));
     }

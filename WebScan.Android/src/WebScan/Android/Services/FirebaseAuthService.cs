@@ -82,9 +82,9 @@ namespace WebScan.Android.Services
                .Select(signInTask => (GoogleSignInAccount)signInTask.GetResult(Java.Lang.Class.FromType(typeof(ApiException))))
                .Catch((ApiException e) =>
                {
-                   // Status 12501 is reported as a user cancellation and kept apart from other
-                   // Google sign-in failures.
-                   if (e.StatusCode == 12501)
+                   // A cancelled sign-in is reported as a user cancellation and kept apart from
+                   // other Google sign-in failures.
+                   if (e.StatusCode == GoogleSignInStatusCodes.SignInCancelled)
                    {
                        throw new GoogleAuthCancelledException();
                    }

@@ -74,7 +74,7 @@ namespace WebScan.Android.View
             // From API 30 the window is told directly not to fit system windows. Older versions
             // use layout flags on the root layout instead, so content can draw under the
             // transparent status bar.
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 Window?.SetDecorFitsSystemWindows(false);
             }

@@ -61,7 +61,7 @@ namespace WebScan.Android.View
 
             // API 30 and above use the window inset call, while older versions need the legacy
             // layout flags on the root to draw behind the status bar.
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 Window?.SetDecorFitsSystemWindows(false);
             }

@@ -198,7 +198,7 @@ namespace WebScan.Android.View
         {
             // API 30 reads insets by type; older versions fall back to the deprecated system
             // window insets.
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
             {
                 // The flash button keeps its extra resource margin below the status bar only on
                 // API 30 and above.
