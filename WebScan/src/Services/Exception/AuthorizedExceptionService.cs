@@ -3,6 +3,7 @@ using System.Net;
 using System.Reactive;
 using System.Reactive.Linq;
 using Refit;
+using RoutiGo.Mobile.Core.Services.Interfaces;
 using WebScan.Resources;
 using WebScan.Services.Auth.Interfaces;
 using WebScan.Services.Exception.Interfaces;
@@ -17,7 +18,7 @@ namespace WebScan.Services.Exception
     {
         private ILogoutService _logoutService;
 
-        public AuthorizedExceptionService(RoutiGo.Mobile.Core.Services.Interfaces.ILoggingService loggingService = null)
+        public AuthorizedExceptionService(ILoggingService loggingService = null)
         : base(loggingService)
         {
         }

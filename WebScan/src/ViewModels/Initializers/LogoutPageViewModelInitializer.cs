@@ -1,6 +1,7 @@
 using System;
 using System.Reactive;
 using System.Reactive.Concurrency;
+using RoutiGo.Mobile.Core.Services.Interfaces;
 using Splat;
 using WebScan.Factory.Exceptions.Interfaces;
 using WebScan.Factory.Service.Interfaces;
@@ -44,8 +45,7 @@ namespace WebScan.ViewModels.Initializers
                                                      InitDependencies, scheduler);
 
         private (ILogoutService, IAuthorizedExceptionService) CreateDependencies(INavigationService navigationService,
-                                                                                 RoutiGo.Mobile.Core.Services.Interfaces.
-                                                                                     ILoggingService loggingService) =>
+                                                                                 ILoggingService loggingService) =>
             (_logoutServiceFactory.Create(navigationService), _authorizedExceptionServiceFactory.Create(loggingService));
 
         /// <summary>

@@ -5,6 +5,9 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using ReactiveUI;
 using RoutiGo.Mobile.Core.Extensions;
+using RoutiGo.Mobile.Core.Services.Exception.Interfaces;
+using RoutiGo.Mobile.Core.Services.Interfaces;
+using RoutiGo.Mobile.Core.ViewModels.Interfaces;
 using Splat;
 using WebScan.Factory.Exceptions.Interfaces;
 using WebScan.Services.Interfaces;
@@ -22,14 +25,13 @@ namespace WebScan.ViewModels.Initializers
     public class PageViewModelInitializer : WebScan.ViewModels.Initializers.Interfaces.IPageViewModelInitializer,
                                             IPageViewModelInitializer
     {
-        private readonly RoutiGo.Mobile.Core.Services.Interfaces.ILoggingService _loggingService;
+        private readonly ILoggingService _loggingService;
         private readonly IExceptionServiceFactory _exceptionServiceFactory;
 
-        public PageViewModelInitializer(RoutiGo.Mobile.Core.Services.Interfaces.ILoggingService loggingService = null,
+        public PageViewModelInitializer(ILoggingService loggingService = null,
                                         IExceptionServiceFactory exceptionServiceFactory = null)
         {
-            _loggingService = loggingService ?? Locator.Current.GetService<RoutiGo.Mobile.Core.Services.Interfaces.
-                ILoggingService>();
+            _loggingService = loggingService ?? Locator.Current.GetService<ILoggingService>();
             _exceptionServiceFactory = exceptionServiceFactory ?? Locator.Current.GetService<IExceptionServiceFactory>();
         }
 
@@ -37,15 +39,14 @@ namespace WebScan.ViewModels.Initializers
         /// Synchronous variant. Dependencies are assigned before WhenActivated is registered, so
         /// activation always sees them set.
         /// </summary>
-        public void Init(RoutiGo.Mobile.Core.ViewModels.Interfaces.IPageViewModel viewModel)
+        public void Init(IPageViewModel viewModel)
         {
             InitDependencies(viewModel, CreateDependencies(viewModel));
 
             viewModel.WhenActivated(disposables => InitActivation(viewModel, disposables));
         }
 
-        public IObservable<Unit> InitAsync(RoutiGo.Mobile.Core.ViewModels.Interfaces.IPageViewModel viewModel,
-                                           IScheduler scheduler)
+        public IObservable<Unit> InitAsync(IPageViewModel viewModel, IScheduler scheduler)
         {
             // Dependencies are built on the given scheduler but assigned on the main thread,
             // because view model properties are bound to the UI. PublishLast with PermanentConnect
@@ -69,30 +70,26 @@ namespace WebScan.ViewModels.Initializers
             return creationInit;
         }
 
-        public IObservable<Unit> InitializeAsync(RoutiGo.Mobile.Core.ViewModels.Interfaces.IPageViewModel pageViewModel,
-                                                 IScheduler scheduler)
+        public IObservable<Unit> InitializeAsync(IPageViewModel pageViewModel, IScheduler scheduler)
         {
             return InitAsync(pageViewModel, scheduler);
         }
 
-        private (RoutiGo.Mobile.Core.Services.Exception.Interfaces.IExceptionService exceptionHandler,
-                 RoutiGo.Mobile.Core.Services.Interfaces.ILoggingService loggingService) CreateDependencies(
-            RoutiGo.Mobile.Core.ViewModels.Interfaces.IPageViewModel viewModel)
+        private (IExceptionService exceptionService, ILoggingService loggingService) CreateDependencies(
+            IPageViewModel viewModel)
         {
             var loggingService = _loggingService.Bind(viewModel);
             return (_exceptionServiceFactory.Create(loggingService), loggingService);
         }
 
-        private static void InitDependencies(RoutiGo.Mobile.Core.ViewModels.Interfaces.IPageViewModel viewModel,
-                                             (RoutiGo.Mobile.Core.Services.Exception.Interfaces.IExceptionService
-                                                  exceptionService, RoutiGo.Mobile.Core.Services.Interfaces.
-                                                  ILoggingService loggingService) dependencies)
+        private static void InitDependencies(IPageViewModel viewModel,
+                                             (IExceptionService exceptionService, ILoggingService loggingService) dependencies)
         {
             viewModel.ExceptionService = dependencies.exceptionService;
             viewModel.LoggingService = dependencies.loggingService;
         }
 
-        private static void InitActivation(RoutiGo.Mobile.Core.ViewModels.Interfaces.IPageViewModel viewModel,
+        private static void InitActivation(IPageViewModel viewModel,
                                            CompositeDisposable disposables)
         {
             viewModel.LoggingService.Information("Activated");

@@ -4,6 +4,7 @@ using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using ReactiveUI;
 using RoutiGo.Mobile.Core.Extensions;
+using RoutiGo.Mobile.Core.ViewModels.Interfaces;
 using WebScan.ViewModels.Initializers.Interfaces;
 
 namespace WebScan.ViewModels.Initializers
@@ -21,7 +22,7 @@ namespace WebScan.ViewModels.Initializers
                                                                            Action<TViewModel, TDependency>
                                                                                dependencyInitializer,
                                                                            IScheduler scheduler)
-            where TViewModel : RoutiGo.Mobile.Core.ViewModels.Interfaces.IPageViewModel
+            where TViewModel : IPageViewModel
         {
             // The factory runs on the scheduler only after the shared setup has completed, so it
             // can read viewModel.LoggingService. The result is assigned on the main thread.

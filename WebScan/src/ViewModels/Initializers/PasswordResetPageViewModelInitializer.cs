@@ -5,6 +5,7 @@ using Splat;
 using WebScan.Factory.Exceptions.Interfaces;
 using WebScan.Services.Exception.Interfaces;
 using WebScan.ViewModels.Initializers.Interfaces;
+using RoutiGo.Mobile.Core.Services.Exception.Interfaces;
 using RoutiGo.Mobile.Core.ViewModels.Interfaces;
 
 namespace WebScan.ViewModels.Initializers
@@ -53,8 +54,7 @@ namespace WebScan.ViewModels.Initializers
             IPageViewModel viewModel) => _passwordResetExceptionServiceFactory.Create(viewModel.LoggingService);
 
         private static void InitExceptionHandler(IExceptionHandlingViewModel viewModel,
-                                                 RoutiGo.Mobile.Core.Services.Exception.Interfaces.IExceptionService
-                                                     exceptionService) =>
+                                                 IExceptionService exceptionService) =>
             viewModel.ExceptionService = exceptionService;
     }
 }

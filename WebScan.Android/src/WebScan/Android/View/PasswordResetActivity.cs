@@ -12,6 +12,7 @@ using RoutiGo.Mobile.Core.Extensions;
 using RoutiGo.Mobile.Core.Initializers.Interfaces;
 using RoutiGo.Mobile.Core.Platforms.Android.Views;
 using RoutiGo.Mobile.Core.Services.Interfaces;
+using RoutiGo.Mobile.Core.ViewModels.Interfaces;
 using RoutiGo.Mobile.Core.Views.Interfaces;
 using WebScan.Android.Services.Interfaces;
 using WebScan.Services.Auth.Interfaces;
@@ -162,7 +163,7 @@ namespace WebScan.Android.View
         /// This activity lists itself as the navigation service for its view model but supports no
         /// navigation, so any call throws.
         /// </summary>
-        public IObservable<Unit> Navigate<TPageViewModel>(TPageViewModel pageViewModel = null) where TPageViewModel : class, RoutiGo.Mobile.Core.ViewModels.Interfaces.IPageViewModel
+        public IObservable<Unit> Navigate<TPageViewModel>(TPageViewModel pageViewModel = null) where TPageViewModel : class, IPageViewModel
         {
             throw new NotSupportedException();
         }
