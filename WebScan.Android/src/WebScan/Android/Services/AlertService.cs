@@ -47,11 +47,11 @@ namespace WebScan.Android.Services
                 
                 // Only an Alert gets a negative button and is cancellable; cancelling answers
                 // false.
-                if (interactionContext.Input is Alert alertResult)
+                if (interactionContext.Input is Alert alert)
                 {
                     buildingAlert
                         .SetCancelable(true)
-                        .SetNegativeButton(alertResult.NegativeOption, (sender, args) =>
+                        .SetNegativeButton(alert.NegativeOption, (sender, args) =>
                         {
                             SetOutput(interactionContext, false);
                             subject.OnCompleted();
